@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using UnityEngine;
+namespace Rentetor.ValleLia.Pathfinding.Benchmark
+{
+    public class DijkstraBenchmark : RentetorScriptableObject
+    {
+        [SerializeField] int _batchCount = 10;
+        [SerializeField] List<long> _tests;
+        private void Benchmark()
+        {
+            long total = 0;
+            for (int i = 0; i < this._batchCount; i++)
+                total += this.TestDuration();
+            this._tests.Insert(0, total);
+        }
+        private long TestDuration()
+        {
+            DijkstraGraph graph = CreateGraph();
+            Node referenceNode = graph.NodesList.SafeGet(0);
+            NodePath path = new NodePath();
+            Stopwatch sw = new Stopwatch();
+            sw.Start();
+            for (int i = 1; i < graph.Nodes.Count; i++)
+            {
+                Node node = graph.Nodes[i];
+                graph.FindPath(path, referenceNode, node);
+            }
+            sw.Stop();
+            return sw.ElapsedMilliseconds;
+        }
+        private DijkstraGraph CreateGraph()
+        {
+            int total = 10;
+            List<Node> nodes = new List<Node>(total * total);
+            List<Edge> edges = new List<Edge>(total * total * 8);
+            for (int x = 0; x < total; x++)
+                for (int y = 0; y < total; y++)
+                {
+                    Node node = new Node(new Vector3(x, y), new Vector3Int(x, y));
+                    nodes.Add(node);
+                }
+            foreach (Node node in nodes)
+            {
+                TryAddEdge(node, nodes, Vector2Int.up, edges);
+                TryAddEdge(node, nodes, Vector2Int.down, edges);
+                TryAddEdge(node, nodes, Vector2Int.right, edges);
+                TryAddEdge(node, nodes, Vector2Int.left, edges);
+            }
+            return new DijkstraGraph(nodes, edges);
+        }
+        private void TryAddEdge(Node node, List<Node> nodes, Vector2Int offset, List<Edge> edges)
+        {
+            if (nodes.TryFind(n => n.Coordinates == node.Coordinates + offset.Convert3D(), out Node neighbour))
+            {
+                Edge e = node.Connect(neighbour, 1f);
+                edges.Add(e);
+            }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Rentetor.ValleLia.Pathfinding
+{
+    public enum EPathState { Preview, Running, Cleared }
+}
