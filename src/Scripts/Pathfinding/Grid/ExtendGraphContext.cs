@@ -4,6 +4,21 @@ using UnityEngine;
 
 namespace Rentetor.ValleLia.Pathfinding
 {
+    /// <summary>A set of extra nodes to extend a graph with.</summary>
+    public class ExtendGraphContext
+    {
+        private List<Node> _nodes;
+        private List<Node> Nodes => _nodes ??= new List<Node>(10);
+
+        public bool IsEmpty => Nodes.Count == 0;
+
+        public void AddNode(Node node)
+            => Nodes.AddNotNullNoDuplicate(node);
+
+        public void FillNodes(List<Node> nodes)
+            => nodes.AddRange(Nodes);
+    }
+
     public static class ExtendGraphContextExtensions
     {
         public static bool IsNullOrEmpty(this ExtendGraphContext extend)

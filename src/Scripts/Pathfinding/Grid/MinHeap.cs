@@ -51,10 +51,12 @@ namespace Rentetor.ValleLia.Pathfinding
         {
             int index = _arr.IndexOf(node);
 
-            if (index < 0)
+            if (index < 0 || index > _lastItemIndex)
                 return;
 
             _distances[index] = node.Distance;
+            MinHeapifyUp(index);
+            MinHeapifyDown(index);
         }
 
         public Node Peek()
