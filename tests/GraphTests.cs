@@ -19,6 +19,36 @@ namespace Rentetor.ValleLia.Pathfinding.Tests
         }
 
         [Fact]
+        public void ComputeGraph_RunsTheNodeRoutineFirstThenConnects20NodesAFrame()
+        {
+            var nodes = new List<Node>();
+            bool routineEnded = false;
+            IEnumerator MakeNodes()
+            {
+                for (int x = 0; x < 5; x++)
+                {
+                    nodes.AddRange(TestGrid.Nodes(1, 5, x));
+                    yield return null;
+                }
+                routineEnded = true;
+            }
+
+            var compute = TilemapGraphComputer.ComputeGraph(MakeNodes(), new Vector3Int(5, 5, 1), nodes);
+            int frames = 0;
+            for (; compute.keepWaiting && frames < 100; frames++)
+            {
+                Assert.True(routineEnded || nodes.TrueForAll(node => node.Edges.Count == 0));
+                CoroutineHelper.Update();
+                // The frame the routine ends, the first 20 nodes, x 0 to 3, are connected: x 4 is linked only to x 3.
+                if (routineEnded && compute.keepWaiting)
+                    Assert.Single(nodes.At(4, 0).Edges);
+            }
+
+            Assert.Equal(7, frames);
+            TestGrid.AssertGridLinks(compute.computedGraph, nodes);
+        }
+
+        [Fact]
         public void FindPath_GoesRoundBlockedAndDearerNodes()
         {
             var nodes = TestGrid.Nodes(3, 3);

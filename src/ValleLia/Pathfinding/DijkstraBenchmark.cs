@@ -6,7 +6,8 @@ namespace Rentetor.ValleLia.Pathfinding.Benchmark
     public class DijkstraBenchmark : RentetorScriptableObject
     {
         [SerializeField] int _batchCount = 10;
-        [SerializeField] List<long> _tests;
+        [SerializeField] List<long> _tests = new List<long>();
+        [ContextMenu("Benchmark")]
         private void Benchmark()
         {
             long total = 0;
