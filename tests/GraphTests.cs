@@ -51,8 +51,7 @@ namespace Rentetor.ValleLia.Pathfinding.Tests
         [Fact]
         public void FindPath_GoesRoundBlockedAndDearerNodes()
         {
-            var nodes = TestGrid.Nodes(3, 3);
-            var graph = TilemapGraphComputer.ComputeGraphImmediate(new Vector3Int(3, 3, 1), nodes);
+            var graph = TestGrid.Graph(3, 3, out var nodes);
             Node from = nodes.At(0, 1), middle = nodes.At(1, 1), to = nodes.At(2, 1);
             var path = new NodePath();
 

@@ -20,6 +20,10 @@ namespace Rentetor.ValleLia.Pathfinding.Tests
             return nodes;
         }
 
+        /// <summary>The graph of the nodes of a width × height grid, computed at once.</summary>
+        public static DijkstraGraph Graph(int width, int height, out List<Node> nodes, int xStart = 0)
+            => TilemapGraphComputer.ComputeGraphImmediate(new Vector3Int(width, height, 1), nodes = Nodes(width, height, xStart));
+
         public static Node At(this List<Node> nodes, int x, int y)
             => nodes.FindNodeAt2dCoordinates(new Vector2Int(x, y));
 
