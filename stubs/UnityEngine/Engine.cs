@@ -116,9 +116,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class ContextMenuAttribute : Attribute
     {
-        public ContextMenuAttribute(string itemName) => menuItem = itemName;
-
-        public string menuItem { get; }
+        public ContextMenuAttribute(string itemName) { }
     }
 
     [Flags]
