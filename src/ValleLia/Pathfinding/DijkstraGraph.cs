@@ -85,8 +85,9 @@ namespace Rentetor.ValleLia.Pathfinding
                 return;
 
             for (var node = to; node != null; node = node.Predecessor)
-                path.Nodes.Insert(0, node);
+                path.Nodes.Add(node);
 
+            path.Nodes.Reverse();
             path.ComputeCost();
         }
         #endregion
