@@ -41,6 +41,7 @@ namespace Rentetor.ValleLia.Pathfinding.Tests
             Assert.False(Listed(node));
             node.Reactivate();
             Assert.True(Listed(node));
+            Assert.False(node.Unreachable);
 
             var removed = new List<Edge>();
             other.TempConnect(node);

@@ -76,6 +76,10 @@ namespace Rentetor.ValleLia.Pathfinding.Tests
             Assert.Same(temp, to.TempConnect(from));
             to.RemoveTempConnexion(temp);
             Assert.Empty(to.TempEdges);
+            to.TempConnect(from);
+            from.BlockNode(true);
+            to.RemoveTempConnexion(from);
+            Assert.Empty(to.TempEdges);
         }
 
         [Fact]

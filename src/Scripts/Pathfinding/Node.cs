@@ -51,9 +51,6 @@ namespace Rentetor.ValleLia.Pathfinding
             _tempEdges = new(4);
         }
 
-        ~Node()
-            => ClearCache();
-
         #region Methods
         public Edge Connect(Node node, float weight = 1f)
         {
@@ -89,7 +86,7 @@ namespace Rentetor.ValleLia.Pathfinding
 
         public void RemoveTempConnexion(Node to)
         {
-            if (TryFindConnection(_tempEdges, to, false, out var edge))
+            if (TryFindConnection(_tempEdges, to, true, out var edge))
                 RemoveTempConnexion(edge);
         }
 
@@ -107,7 +104,6 @@ namespace Rentetor.ValleLia.Pathfinding
 
         public void Deactivate(bool clearCache = true)
         {
-            BlockNode(true);
             Deactivated = true;
             Unreachable = true;
 
