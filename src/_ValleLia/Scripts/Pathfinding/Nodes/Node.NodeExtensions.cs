@@ -282,19 +282,19 @@ namespace Rentetor.ValleLia.Pathfinding
 				return default;
 			}
 			
-			Node Farthest = default;
+			Node farthest = default;
 			int bestDist = int.MinValue;
 			foreach (Node node in range)
 			{
 				int distance = target.Distance(node);
 				if (distance > bestDist)
 				{
-					Farthest = node;
+					farthest = node;
 					bestDist = distance;
 				}
 			}
 
-			return Farthest;
+			return farthest;
 		}
 		
 		public static Node GetSouthCorner(this List<Node> nodes)
@@ -478,19 +478,19 @@ namespace Rentetor.ValleLia.Pathfinding
 		
 		public static int CoordinateXYZCompare(Node n1, Node n2)
 		{
-			Vector3Int node1 = n1.BaseCoordinates;
-			Vector3Int node2 = n2.BaseCoordinates;
-			int result = node1.x.CompareTo(node2.x);
+			Vector3Int coordinates1 = n1.BaseCoordinates;
+			Vector3Int coordinates2 = n2.BaseCoordinates;
+			int result = coordinates1.x.CompareTo(coordinates2.x);
 			if (result != 0)
 			{
 				return result;
 			}
-			result = node1.y.CompareTo(node2.y);
+			result = coordinates1.y.CompareTo(coordinates2.y);
 			if (result != 0)
 			{
 				return result;
 			}
-			return result = node1.z.CompareTo(node2.z);
+			return coordinates1.z.CompareTo(coordinates2.z);
 		}
 
 		public static PoolableList<PoolableList<Node>> PoolZones(this List<Node> allNodes, out List<PoolableList<Node>> zones)
