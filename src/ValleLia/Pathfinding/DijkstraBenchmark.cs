@@ -23,10 +23,7 @@ namespace Rentetor.ValleLia.Pathfinding.Benchmark
             Stopwatch sw = new Stopwatch();
             sw.Start();
             for (int i = 1; i < graph.Nodes.Count; i++)
-            {
-                Node node = graph.Nodes[i];
-                graph.FindPath(path, referenceNode, node);
-            }
+                graph.FindPath(path, referenceNode, graph.Nodes[i]);
             sw.Stop();
             return sw.ElapsedMilliseconds;
         }
@@ -37,10 +34,7 @@ namespace Rentetor.ValleLia.Pathfinding.Benchmark
             List<Edge> edges = new List<Edge>(total * total * 8);
             for (int x = 0; x < total; x++)
                 for (int y = 0; y < total; y++)
-                {
-                    Node node = new Node(new Vector3(x, y), new Vector3Int(x, y));
-                    nodes.Add(node);
-                }
+                    nodes.Add(new Node(new Vector3(x, y), new Vector3Int(x, y)));
             foreach (Node node in nodes)
             {
                 TryAddEdge(node, nodes, Vector2Int.up, edges);
@@ -53,10 +47,7 @@ namespace Rentetor.ValleLia.Pathfinding.Benchmark
         private void TryAddEdge(Node node, List<Node> nodes, Vector2Int offset, List<Edge> edges)
         {
             if (nodes.TryFind(n => n.Coordinates == node.Coordinates + offset.Convert3D(), out Node neighbour))
-            {
-                Edge e = node.Connect(neighbour, 1f);
-                edges.Add(e);
-            }
+                edges.Add(node.Connect(neighbour, 1f));
         }
     }
 }

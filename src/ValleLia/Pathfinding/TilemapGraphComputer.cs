@@ -30,9 +30,7 @@ namespace Rentetor.ValleLia.Pathfinding
         public static Vector2Int GetOffset(Vector3Int size, EDirection direction)
         {
             Vector3Int coordinatesOffset = GetCoordinatesOffset(direction);
-            int x = coordinatesOffset.x * size.x;
-            int y = coordinatesOffset.y * size.y;
-            return new Vector2Int(x, y);
+            return new Vector2Int(coordinatesOffset.x * size.x, coordinatesOffset.y * size.y);
         }
         public static Vector2Int GetOffset(Vector3Int prev, Vector3Int neighbour, EDirection direction)
         {
@@ -43,9 +41,7 @@ namespace Rentetor.ValleLia.Pathfinding
                 _ => neighbour,
             };
             Vector3Int coordinatesOffset = GetCoordinatesOffset(direction);
-            int x = coordinatesOffset.x * sizeReference.x;
-            int y = coordinatesOffset.y * sizeReference.y;
-            return new Vector2Int(x, y);
+            return new Vector2Int(coordinatesOffset.x * sizeReference.x, coordinatesOffset.y * sizeReference.y);
         }
         public static EDirection GetDirection(Vector2Int coordinate)
         {
@@ -83,10 +79,8 @@ namespace Rentetor.ValleLia.Pathfinding
                         Node n2 = f2[i];
                         if (!n1.CanConnect(n2))
                             throw new Exception($"Trying to connect {n1} and {n2}");
-                        Edge e1 = n1.Connect(n2, 1f);
-                        graph1.Edges.Add(e1);
-                        Edge e2 = n2.Connect(n1, 1f);
-                        graph1.Edges.Add(e2);
+                        graph1.Edges.Add(n1.Connect(n2, 1f));
+                        graph1.Edges.Add(n2.Connect(n1, 1f));
                     }
             graph1.Add(graph2);
         }
@@ -125,8 +119,7 @@ namespace Rentetor.ValleLia.Pathfinding
         }
         public static Node GetNeighbour(HashSet<Node> graph, Node node, EDirection direction, int distance)
         {
-            Vector3Int offset = GetCoordinatesOffset(direction) * distance;
-            return GetNeighbour(graph, node, offset);
+            return GetNeighbour(graph, node, GetCoordinatesOffset(direction) * distance);
         }
         /// <summary>
         /// Provide the coordinates of the node grid to get in the hashset.
@@ -136,8 +129,7 @@ namespace Rentetor.ValleLia.Pathfinding
         {
             if (node == null)
                 return null;
-            Vector3Int coordinatesToCheck = node.Coordinates;
-            coordinatesToCheck += offset;
+            Vector3Int coordinatesToCheck = node.Coordinates + offset;
             if (Node.NodesAtCoordinate.TryGetValue(coordinatesToCheck, out List<Node> nodes) && !nodes.IsNullOrEmpty())
                 foreach (Node candidate in nodes)
                     if (graph.Contains(candidate))
@@ -245,10 +237,7 @@ namespace Rentetor.ValleLia.Pathfinding
                 if (previousEdge.To == neighbour)
                     return;
             if (neighbour != null)
-            {
-                Edge e = origin.Connect(neighbour, 1f);
-                createdEdges.Add(e);
-            }
+                createdEdges.Add(origin.Connect(neighbour, 1f));
         }
         private static void ComputeFrontiers(DijkstraGraph graph1, DijkstraGraph graph2, out NodeList frontier1, out NodeList frontier2)
         {
@@ -353,8 +342,7 @@ namespace Rentetor.ValleLia.Pathfinding
                 }
                 foreach (Node node in nodes)
                     edges.AddRange(node.Edges);
-                Vector2Int sizeToGraph = new Vector2Int(size.x, size.y);
-                computedGraph = new DijkstraGraph(nodes, edges, sizeToGraph);
+                computedGraph = new DijkstraGraph(nodes, edges, new Vector2Int(size.x, size.y));
             }
         }
     }
