@@ -29,11 +29,11 @@ namespace Rentetor.ValleLia.Pathfinding.Benchmark
         }
         private DijkstraGraph CreateGraph()
         {
-            int total = 10;
-            List<Node> nodes = new List<Node>(total * total);
-            List<Edge> edges = new List<Edge>(total * total * 8);
-            for (int x = 0; x < total; x++)
-                for (int y = 0; y < total; y++)
+            int size = 10;
+            List<Node> nodes = new List<Node>(size * size);
+            List<Edge> edges = new List<Edge>(size * size * 8);
+            for (int x = 0; x < size; x++)
+                for (int y = 0; y < size; y++)
                     nodes.Add(new Node(new Vector3(x, y), new Vector3Int(x, y)));
             foreach (Node node in nodes)
             {
