@@ -121,6 +121,4 @@ namespace UnityEngine
 
     [Flags]
     public enum SnapAxis { None = 0, X = 1, Y = 2, Z = 4, All = X | Y | Z }
-
-    public static class Random { }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Rentetor.Tools;
 using UnityEngine;
-using Random = UnityEngine.Random;
 
 namespace Rentetor.ValleLia.Pathfinding
 {
