@@ -168,7 +168,7 @@ namespace Rentetor.ValleLia.Pathfinding
                 return false;
             int xDif = to.Coordinates.x - from.Coordinates.x;
             int yDif = to.Coordinates.y - from.Coordinates.y;
-            return xDif == 0 || yDif == 0 ? xDif != yDif : false;
+            return (xDif == 0 || yDif == 0) && xDif != yDif;
         }
         public static bool AreAligned(Node a, Node b, Node c)
         {
